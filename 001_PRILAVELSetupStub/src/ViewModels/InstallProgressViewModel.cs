@@ -110,7 +110,7 @@ public partial class InstallProgressViewModel : ObservableObject
             // While an error is shown the current step drops back to pending, so no step stays
             // active after a failure.
             Steps[index].State = index < activeIndex
-                ? InstallStepState.Completed
+                ? InstallStepState.Done
                 : index == activeIndex && !HasError
                     ? InstallStepState.Active
                     : InstallStepState.Pending;

@@ -19,3 +19,19 @@ public enum InstallStepState
     /// <summary>The step has completed successfully.</summary>
     Done
 }
+
+/// <summary>
+/// One row of the progress page's step list.
+/// </summary>
+public sealed partial class InstallStepItem : ObservableObject
+{
+    [ObservableProperty]
+    private InstallStepState state;
+
+    public InstallStepItem(string title)
+    {
+        Title = title;
+    }
+
+    public string Title { get; }
+}
