@@ -17,7 +17,8 @@ public sealed class InstallationWorkflow(
     /// Installs the package into context.InstallDirectory. Percents follow the progress page's
     /// steps: files below 70, shortcuts from 70, registry from 85, finishing from 95. On a failure
     /// with rollback enabled, what this run wrote is removed and an earlier installation restored
-    /// before the exception is rethrown.
+    /// before the exception is rethrown; shortcuts and the registry entry are removed only when this
+    /// run got as far as writing them.
     /// </summary>
     public async Task InstallAsync(InstallationContext context, Action<int, string> progress, CancellationToken cancellationToken = default)
     {
@@ -30,6 +31,8 @@ public sealed class InstallationWorkflow(
         // Null when rollback is off or there is no earlier installation to keep.
         var backup = context.EnableRollback ? rollbackService.CreateBackup(context.InstallDirectory) : null;
         var installed = new InstalledFiles();
+        var shortcutsWritten = false;
+        var registryWritten = false;
         try
         {
             await fileInstaller.InstallAsync(
@@ -42,13 +45,17 @@ public sealed class InstallationWorkflow(
             if (context.DesktopShortcut || context.StartMenuShortcut)
             {
                 progress(70, Loc.T("progress.step.shortcuts"));
+                shortcutsWritten = true;
                 await StaThread.RunAsync(() => shortcutService.CreateShortcuts(context));
             }
 
             if (context.RegisterUninstaller)
             {
                 progress(85, Loc.T("progress.step.registry"));
+                // Listed so that rollback removes them too; the builder leaves them out of uninstall.json.
+                installed.Files.AddRange([UninstallerBuilder.UninstallerFileName, UninstallerBuilder.InfoFileName]);
                 await uninstallerService.CreateAsync(context, installed, uninstallerSource ?? string.Empty, cancellationToken);
+                registryWritten = true;
                 registrationService.Register(context, installed.TotalBytes);
             }
 
@@ -67,8 +74,9 @@ public sealed class InstallationWorkflow(
                 }
                 else
                 {
-                    shortcutService.RemoveShortcuts(context.ApplicationName, context.PerUser);
-                    if (context.RegisterUninstaller)
+                    if (shortcutsWritten)
+                        shortcutService.RemoveShortcuts(context.ApplicationName, context.PerUser);
+                    if (registryWritten)
                         registryCleaner.Remove(context.ApplicationName, context.PerUser);
                 }
             }

@@ -134,4 +134,18 @@ public sealed class SilentInstallTests : IDisposable
         Assert.Equal("kept", File.ReadAllText(Path.Combine(_target, "old.txt")));
         Assert.False(Directory.Exists(Path.Combine(_target, "data")));
     }
+
+    [Fact]
+    public async Task FailedFirstInstall_RemovesItsFolderAndFailsWithItsOwnError()
+    {
+        var package = BuildPackage(m => m.RegisterUninstaller = true);
+        var services = new ServiceCollection();
+        services.AddSetupStub(package);
+        using var provider = services.BuildServiceProvider();
+        var context = provider.GetRequiredService<InstallationContextFactory>().Create(package, _target, false, false, false);
+
+        // Nothing was registered, so rollback must not reach for the registry entry or shortcuts.
+        await Assert.ThrowsAsync<FileNotFoundException>(() => provider.GetRequiredService<InstallationWorkflow>().InstallAsync(context, delegate { }));
+        Assert.False(Directory.Exists(_target));
+    }
 }
