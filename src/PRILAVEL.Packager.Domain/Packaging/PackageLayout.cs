@@ -15,7 +15,7 @@ public static class PackageLayout
     /// <summary>
     /// 16 bytes of magic, a 4-byte value and two 8-byte values give 36 bytes.
     /// </summary>
-    public const int FooterSize = 16 + 4 + 8 + 8;
+    public const int FooterSize = MagicSize + 4 + 8 + 8;
     public const long MaxMetadataLength = 4 * 1024 * 1024;
     public const string ReservedDirectoryName = ".prilavel";
     public const string InstalledUninstallerFileName = "Uninstall.exe";
@@ -38,7 +38,6 @@ public static class PackageLayout
     public static long FindFooterEnd(Stream stream)
     {
         ArgumentNullException.ThrowIfNull(stream);
-        var length = stream.Length;
 
         // Sertifika tablosundan önce en fazla 7 baytlık dolgu olabileceği için birkaç aday denenir.
         if (TryGetCertificateTable(stream, out var certificateOffset))
@@ -54,7 +53,7 @@ public static class PackageLayout
         }
 
         // With no signature, or no magic found near the table, the footer ends at the file end.
-        return length;
+        return stream.Length;
     }
 
     private static bool HasFooterMagicEndingAt(Stream stream, long end)

@@ -39,7 +39,7 @@ public sealed class GlobalExceptionHandler
         LocMessageBox.Show(
             e.Exception.ToString(),
             MessageBoxImage.Error,
-            "PRILAVEL Setup - " + Loc.T("error.title"));
+            LocMessageBox.ProductTitle + " - " + Loc.T("error.title"));
     }
 
     private void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)

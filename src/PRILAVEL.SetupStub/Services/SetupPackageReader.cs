@@ -8,7 +8,6 @@ public sealed class SetupPackageReader
     /// Footer layout: metadata length (8 bytes), ZIP length (8), format (4), then a 16-byte ASCII
     /// magic, 36 bytes in total.
     /// </summary>
-    private const int FooterSize = 36, MagicSize = 16;
     public PackageData Read()
     {
         var path = GetExecutablePath();
@@ -18,27 +17,27 @@ public sealed class SetupPackageReader
         // than taken from the stream length.
         var end = PackageLayout.FindFooterEnd(fs);
 
-        if (end < FooterSize)
+        if (end < PackageLayout.FooterSize)
             throw new InvalidDataException("Invalid setup package: footer not found.");
 
-        Span<byte> footer = stackalloc byte[FooterSize];
-        fs.Seek(end - FooterSize, SeekOrigin.Begin);
+        Span<byte> footer = stackalloc byte[PackageLayout.FooterSize];
+        fs.Seek(end - PackageLayout.FooterSize, SeekOrigin.Begin);
         fs.ReadExactly(footer);
 
         var metadataLength = BitConverter.ToInt64(footer[..8]);
         var zipLength = BitConverter.ToInt64(footer[8..16]);
-        var format = BitConverter.ToInt32(footer[MagicSize..20]);
-        var magic = System.Text.Encoding.ASCII.GetString(footer[20..36]);
+        var format = BitConverter.ToInt32(footer[16..20]);
+        var magic = System.Text.Encoding.ASCII.GetString(footer[^PackageLayout.MagicSize..]);
 
-        if (!string.Equals(magic, "DRXPKGFOOTER0001", StringComparison.Ordinal))
+        if (!string.Equals(magic, PackageLayout.FooterMagic, StringComparison.Ordinal))
             throw new InvalidDataException(
                 "Package section not found. This file is not a Setup.exe produced by PRILAVEL Packager.");
 
-        if (format != 1)
+        if (format != PackageLayout.ContainerFormatVersion)
             throw new InvalidDataException($"Unsupported setup container format: {format}.");
 
         // Metadata is capped at 4 MiB so the int cast and buffer allocation below stay bounded.
-        if (metadataLength <= 0 || metadataLength > 4 * 1024 * 1024)
+        if (metadataLength <= 0 || metadataLength > PackageLayout.MaxMetadataLength)
             throw new InvalidDataException("The metadata section is empty or invalid.");
 
         if (zipLength <= 0)
@@ -47,7 +46,7 @@ public sealed class SetupPackageReader
         // Sections are laid out as stub, metadata, ZIP, footer. For example, end 10,000, metadata
         // 200 and ZIP 5,000 give offset 4,764 and ZIP offset 4,964. Zero or less means the lengths
         // overrun the executable.
-        var metadataOffset = end - FooterSize - metadataLength - zipLength;
+        var metadataOffset = end - PackageLayout.FooterSize - metadataLength - zipLength;
 
         if (metadataOffset <= 0)
             throw new InvalidDataException("The setup package lengths are invalid.");

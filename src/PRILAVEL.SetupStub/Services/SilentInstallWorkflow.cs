@@ -76,7 +76,7 @@ public sealed class SilentInstallWorkflow(
     /// </summary>
     private UninstallInfo? ReadPreviousInstall(string installDirectory)
     {
-        var path = Path.Combine(installDirectory, "uninstall.json");
+        var path = Path.Combine(installDirectory, UninstallerBuilder.InfoFileName);
         try
         {
             return File.Exists(path)

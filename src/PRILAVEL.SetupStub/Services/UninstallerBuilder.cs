@@ -1,3 +1,4 @@
+using PRILAVEL.Packager.Domain.Packaging;
 using PRILAVEL.SetupStub.Models;
 using System.IO;
 using System.Text.Json;
@@ -6,8 +7,8 @@ namespace PRILAVEL.SetupStub.Services;
 
 public sealed class UninstallerBuilder
 {
-    public const string UninstallerFileName = "Uninstall.exe";
-    public const string InfoFileName = "uninstall.json";
+    public const string UninstallerFileName = PackageLayout.InstalledUninstallerFileName;
+    public const string InfoFileName = PackageLayout.UninstallInfoFileName;
     private static readonly JsonSerializerOptions JsonOptions = new() { WriteIndented = true };
 
     /// <summary>

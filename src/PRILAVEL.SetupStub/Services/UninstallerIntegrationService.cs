@@ -1,4 +1,5 @@
 using System.IO;
+using PRILAVEL.Packager.Domain.Packaging;
 
 namespace PRILAVEL.SetupStub.Services;
 
@@ -17,7 +18,7 @@ public sealed class UninstallerIntegrationService
     public static string? TakeFromPayload(string payloadDirectory)
     {
         // The packaged uninstaller sits under ".prilavel" inside the payload.
-        var payloadFile = Path.Combine(payloadDirectory, ".prilavel/Uninstall.exe".Replace('/', '\\'));
+        var payloadFile = Path.Combine(payloadDirectory, PackageManifest.UninstallerEntryName.Replace('/', '\\'));
         if (!File.Exists(payloadFile))
         {
             return null;
@@ -25,7 +26,7 @@ public sealed class UninstallerIntegrationService
         // Trailing separators are trimmed first; otherwise GetDirectoryName would return the
         // payload directory itself instead of its parent.
         var parent = Path.GetDirectoryName(payloadDirectory.TrimEnd('\\', '/'))!;
-        var taken = Path.Combine(parent, "Uninstall.exe");
+        var taken = Path.Combine(parent, UninstallerBuilder.UninstallerFileName);
         // Overwrite lets a rerun replace an uninstaller left by an earlier attempt.
         File.Move(payloadFile, taken, overwrite: true);
         return taken;
