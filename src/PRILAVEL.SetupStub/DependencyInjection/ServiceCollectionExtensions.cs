@@ -7,7 +7,6 @@ namespace PRILAVEL.SetupStub.DependencyInjection;
 
 /// <summary>
 /// Provides extension methods for registering SetupStub services with dependency injection.
-/// Implements REQ-3.7.4.2 for service registration extension methods.
 /// </summary>
 public static class ServiceCollectionExtensions
 {
@@ -22,91 +21,91 @@ public static class ServiceCollectionExtensions
         this IServiceCollection services,
         PackageData package)
     {
-        // Register PackageData instance (required for dependent services per REQ-3.10.1.1)
+        // Register PackageData instance (required for dependent services)
         services.AddSingleton(package);
 
         // Register NavigationService as singleton to maintain current screen state
         services.AddSingleton<NavigationService>();
 
-        // Register ViewModelFactory as singleton because it maintains the screen factory dictionary
+        // Register ViewModelFactory as singleton because every page shares it
         services.AddSingleton<ViewModelFactory>();
 
-        // Register StartupArgumentProcessor (no dependencies per REQ-3.10.1.1)
+        // Register StartupArgumentProcessor (no dependencies)
         services.AddSingleton<StartupArgumentProcessor>();
 
-        // Register LoggingService (no dependencies per REQ-3.10.1.1)
+        // Register LoggingService (no dependencies)
         services.AddSingleton<LoggingService>();
 
-        // Register ErrorReportingService (no dependencies per REQ-3.10.1.1)
+        // Register ErrorReportingService (depends on LoggingService)
         services.AddSingleton<ErrorReportingService>();
 
-        // Register GlobalExceptionHandler (depends on LoggingService and ErrorReportingService)
+        // Register GlobalExceptionHandler (depends on ErrorReportingService)
         services.AddSingleton<GlobalExceptionHandler>();
 
-        // Register PackageExtractor (no dependencies per REQ-3.10.1.1)
+        // Register PackageExtractor (no dependencies)
         services.AddSingleton<PackageExtractor>();
 
-        // Register RetryPolicyService (no dependencies per REQ-3.10.1.1)
+        // Register RetryPolicyService (no dependencies)
         services.AddSingleton<RetryPolicyService>();
 
         // Register FileInstaller (depends on RetryPolicyService)
         services.AddSingleton<FileInstaller>();
 
-        // Register InstallPathValidator (depends on IDialogService)
+        // Register InstallPathValidator (no dependencies)
         services.AddSingleton<InstallPathValidator>();
 
-        // Register InstallationContextFactory (depends on PackageData and InstallPathValidator)
+        // Register InstallationContextFactory (no dependencies)
         services.AddSingleton<InstallationContextFactory>();
 
-        // Register ElevationManager (depends on StartupArgumentProcessor and IDialogService)
+        // Register ElevationManager (no dependencies)
         services.AddSingleton<ElevationManager>();
 
-        // Register UacBootstrapper (depends on PackageData and StartupArgumentProcessor)
+        // Register UacBootstrapper (depends on ElevationManager)
         services.AddSingleton<UacBootstrapper>();
 
-        // Register ShortcutBuilder (depends on WshShellInteropLoader)
+        // Register ShortcutBuilder (no dependencies)
         services.AddSingleton<ShortcutBuilder>();
 
-        // Register ShortcutIntegrationService (depends on ShortcutBuilder and PackageData)
+        // Register ShortcutIntegrationService (depends on ShortcutBuilder)
         services.AddSingleton<ShortcutIntegrationService>();
 
-        // Register RollbackManager (depends on PackageData)
+        // Register RollbackManager (no dependencies)
         services.AddSingleton<RollbackManager>();
 
-        // Register RollbackIntegrationService (depends on RollbackManager and PackageData)
+        // Register RollbackIntegrationService (depends on RollbackManager)
         services.AddSingleton<RollbackIntegrationService>();
 
-        // Register ProcessDetector (no dependencies per REQ-3.10.1.1)
+        // Register ProcessDetector (no dependencies)
         services.AddSingleton<ProcessDetector>();
 
-        // Register ProcessTerminator (no dependencies per REQ-3.10.1.1)
+        // Register ProcessTerminator (no dependencies)
         services.AddSingleton<ProcessTerminator>();
 
-        // Register LockedFileHandler (depends on ProcessDetector)
+        // Register LockedFileHandler (no dependencies)
         services.AddSingleton<LockedFileHandler>();
 
-        // Register RegistryUninstallWriter (no dependencies per REQ-3.10.1.1)
+        // Register RegistryUninstallWriter (no dependencies)
         services.AddSingleton<RegistryUninstallWriter>();
 
-        // Register UninstallRegistryCleaner (no dependencies per REQ-3.10.1.1)
+        // Register UninstallRegistryCleaner (no dependencies)
         services.AddSingleton<UninstallRegistryCleaner>();
 
-        // Register UninstallRegistrationService (depends on RegistryUninstallWriter and PackageData)
+        // Register UninstallRegistrationService (depends on RegistryUninstallWriter)
         services.AddSingleton<UninstallRegistrationService>();
 
-        // Register LegacyInstallRemover (depends on UninstallRegistryCleaner and FileCleanup)
+        // Register LegacyInstallRemover (no dependencies)
         services.AddSingleton<LegacyInstallRemover>();
 
-        // Register UninstallerBuilder (no dependencies per REQ-3.10.1.1)
+        // Register UninstallerBuilder (no dependencies)
         services.AddSingleton<UninstallerBuilder>();
 
-        // Register UninstallerIntegrationService (depends on UninstallerBuilder and PackageData)
+        // Register UninstallerIntegrationService (depends on UninstallerBuilder)
         services.AddSingleton<UninstallerIntegrationService>();
 
-        // Register InstallationWorkflow as transient (newly created per installation operation per REQ-3.10.1.1)
+        // Register InstallationWorkflow as transient (newly created per installation operation)
         services.AddTransient<InstallationWorkflow>();
 
-        // Register SilentInstallWorkflow as transient (newly created per --silent installation with no UI per REQ-3.10.2.1)
+        // Register SilentInstallWorkflow as transient (newly created per silent installation with no UI)
         services.AddTransient<SilentInstallWorkflow>();
 
         // Every service here is a singleton except the two workflows, so each install run gets a
