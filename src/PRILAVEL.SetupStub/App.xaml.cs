@@ -74,7 +74,7 @@ namespace PRILAVEL.SetupStub
                 return;
             }
 
-            ResumeInstallOptions resume = ResumeInstallOptions.TryParse(e.Args, arguments);
+            ResumeInstallOptions? resume = ResumeInstallOptions.TryParse(e.Args, arguments);
             new MainWindow(
                 _services.GetRequiredService<NavigationService>(),
                 _services.GetRequiredService<ViewModelFactory>(),

@@ -24,7 +24,7 @@ namespace PRILAVEL.SetupStub
         private readonly NavigationService _navigation;
         private long _navigatedAtMs;
 
-        public MainWindow(NavigationService navigation, ViewModelFactory viewModels, PackageData package, ResumeInstallOptions resume)
+        public MainWindow(NavigationService navigation, ViewModelFactory viewModels, PackageData package, ResumeInstallOptions? resume)
         {
             InitializeComponent();
             LoadLargestIconFrame();
@@ -34,10 +34,8 @@ namespace PRILAVEL.SetupStub
             _navigatedAtMs = Environment.TickCount64;
             _navigation.PropertyChanged += (_, e) =>
             {
-                if (e.PropertyName == "CurrentViewModel")
+                if (e.PropertyName == nameof(NavigationService.CurrentViewModel))
                 {
-                    // Matches on the property name string; renaming CurrentViewModel silently
-                    // disables the guard.
                     _navigatedAtMs = Environment.TickCount64;
                 }
             };

@@ -34,7 +34,7 @@ public sealed class FileInstaller
             // Recorded before the copy, so a file whose copy fails is still removed on rollback.
             result.Files.Add(relative);
 
-            // Each copy is tried up to 3 times with a 500 value passed as the delay argument.
+            // Each copy is tried up to 3 times, waiting 500 ms and then 1000 ms between tries.
             await _retryPolicy.ExecuteAsync(() => CopyFileAsync(file, destination, cancellationToken), 3, 500);
 
             result.TotalBytes += new FileInfo(destination).Length;

@@ -12,7 +12,7 @@ public sealed class InstallationContextFactory
     /// </summary>
     public InstallationContext Create(PackageData package, string installDirectory, bool desktopShortcut, bool startMenuShortcut, bool runAfterInstall)
     {
-        var m = package.Manifest;
+        var manifest = package.Manifest;
         return new InstallationContext
         {
             Package = package,
@@ -20,14 +20,14 @@ public sealed class InstallationContextFactory
             DesktopShortcut = desktopShortcut,
             StartMenuShortcut = startMenuShortcut,
             RunAfterInstall = runAfterInstall,
-            ApplicationName = m.AppName,
-            MainExecutable = m.MainExecutable.Replace('/', '\\'),
-            Version = m.Version,
-            Publisher = m.Publisher,
-            IconFile = m.IconFile?.Replace('/', '\\'),
-            EnableRollback = m.EnableRollback,
-            RegisterUninstaller = m.RegisterUninstaller,
-            PerUser = m.PerUser,
+            ApplicationName = manifest.AppName,
+            MainExecutable = manifest.MainExecutable.Replace('/', '\\'),
+            Version = manifest.Version,
+            Publisher = manifest.Publisher,
+            IconFile = manifest.IconFile?.Replace('/', '\\'),
+            EnableRollback = manifest.EnableRollback,
+            RegisterUninstaller = manifest.RegisterUninstaller,
+            PerUser = manifest.PerUser,
             Language = Loc.Instance.Current.Code
         };
     }

@@ -31,8 +31,7 @@ public sealed class SilentInstallWorkflow(
             var installDir = pathValidator.Validate(arguments.GetValue(args, "/DIR") ?? pathValidator.GetDefaultPath(manifest));
             var desktopShortcut = manifest.DesktopShortcut;
             var startMenuShortcut = manifest.StartMenuShortcut;
-            var updateMode = arguments.IsUpdateMode(args);
-            if (updateMode)
+            if (arguments.IsUpdateMode(args))
             {
                 var previous = ReadPreviousInstall(installDir);
                 // Shortcut lookup uses the scope of the earlier install, falling back to the

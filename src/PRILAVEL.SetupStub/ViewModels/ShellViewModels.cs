@@ -24,9 +24,8 @@ public sealed class PageStepConverter : IValueConverter
             FinishViewModel => 3,
             _ => 0
         };
-        var stepText = parameter as string;
         var step = int.TryParse(
-            stepText,
+            parameter as string,
             NumberStyles.Integer,
             CultureInfo.InvariantCulture,
             out var parsedStep)
@@ -92,7 +91,7 @@ public sealed class ViewModelFactory
             _services.GetRequiredService<InstallationContextFactory>(),
             this);
 
-public FinishViewModel CreateFinish(InstallationContext context) => new(
+    public FinishViewModel CreateFinish(InstallationContext context) => new(
         context.InstallDirectory,
         context.MainExecutable,
         context.ApplicationName,
